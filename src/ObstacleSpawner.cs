@@ -554,7 +554,7 @@ public class ObstacleSpawner : MonoBehaviour
             {
                 if (activeObstacles[i] != null)
                 {
-                    activeObstacles[i].transform.Translate(Vector3.left * moveDistance);
+                    activeObstacles[i].transform.Translate(Vector3.left * moveDistance, Space.World);
                 }
             }
             
