@@ -534,7 +534,7 @@ public class GameManager : MonoBehaviour
         if (onlineLeaderboardManager != null)
         {
             var leaderboard = onlineLeaderboardManager.GetLeaderboard();
-            return true;
+            return onlineLeaderboardManager.DoesScoreQualify(score);
         }
         return score > bestScore;
     }

@@ -34,7 +34,7 @@ public abstract class SceneTest : IDisposable
         EngineHost.Frame();
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         EngineHost.Reset();
         Console.SetOut(console);
