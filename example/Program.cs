@@ -37,7 +37,7 @@ public static class Program
         }
     }
 
-    private static void Run(string line)
+    public static void Run(string line)
     {
         string[] words = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
         string rest = line.Length > words[0].Length ? line.Substring(words[0].Length + 1) : "";
