@@ -168,10 +168,7 @@ namespace UnityEngine
                     go.transform.parent?.children.Remove(go.transform);
                 }
                 else if (obj is Component component)
-                {
-                    component.destroyed = true;
                     component.gameObject.components.Remove(component);
-                }
                 obj.destroyed = true;
             }
             pendingDestroy.Clear();

@@ -48,9 +48,9 @@ public class OnlineLeaderboardTests : SceneTest
 
     private static OnlineLeaderboardManager Online => OnlineLeaderboardManager.Instance;
 
-    private static string[] Rows() =>
+    private static Text[] Rows() =>
         EngineHost.Objects.Where(o => o.name == "LeaderboardEntry(Clone)" && o.activeInHierarchy)
-            .Select(o => o.GetComponent<Text>().text).ToArray();
+            .Select(o => o.GetComponent<Text>()).ToArray();
 
     [Fact]
     public void TwoGamesSubmittedUnderTwoNamesAreListedInOrder()
@@ -70,13 +70,12 @@ public class OnlineLeaderboardTests : SceneTest
         Press("SubmitNameButton");
         EngineHost.Run(0.1f);
 
-        string[] rows = Rows();
+        Text[] rows = Rows();
         Assert.Equal(2, rows.Length);
-        Assert.StartsWith("1. Bob - 1 (", rows[0]);
-        Assert.StartsWith("2. Player - 0 (", rows[1]);
+        Assert.StartsWith("1. Bob - 1 (", rows[0].text);
+        Assert.StartsWith("2. Player - 0 (", rows[1].text);
         Assert.Equal("Leaderboard (Top 2)", TextOf("LeaderboardTitle"));
-        Color top = EngineHost.Objects.First(o => o.activeInHierarchy && o.GetComponent<Text>()?.text == rows[0]).GetComponent<Text>().color;
-        Assert.Equal(Color.yellow, top);
+        Assert.Equal(Color.yellow, rows[0].color);
         Assert.Equal(1, Game.GetLeaderboardHighScore());
     }
 
