@@ -80,7 +80,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var coroutine = new Coroutine { owner = owner, routine = routine, startFrame = frame };
+            var coroutine = new Coroutine { owner = owner, routine = routine };
             coroutines.Add(coroutine);
             Advance(coroutine);
             return coroutine;
