@@ -249,7 +249,8 @@ public class CloudSpawner : MonoBehaviour
         // Calculate random movement speed
         float randomSpeed = Random.Range(minMoveSpeed, maxMoveSpeed);
         
-        // Initialize cloud
+        // Initialize cloud, with the despawn edge of the camera as it is now
+        cloud.SetDespawnX(despawnX);
         cloud.Initialize(this, randomSpeed, spawnPosition);
         
         // Track active cloud

@@ -188,9 +188,14 @@ public class GameManager : MonoBehaviour
     
     private void HandlePlayingState()
     {
+        bool resuming = isPaused;
         Time.timeScale = normalTimeScale;
         isGameActive = true;
         isPaused = false;
+        
+        // Resuming from pause only restores time; the start logic below ran when the run began
+        if (resuming)
+            return;
         
         // Start player movement and controls
         if (playerController != null)

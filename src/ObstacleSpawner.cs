@@ -305,11 +305,10 @@ public class ObstacleSpawner : MonoBehaviour
         {
             if (obstacle != null)
             {
-                // With pooling on, cleared objects are only deactivated here; they are dropped
-                // from the active lists but not enqueued again.
+                // With pooling on, cleared objects go back to their prefab's pool.
                 if (useObjectPooling)
                 {
-                    obstacle.SetActive(false);
+                    ReturnObstacleToPool(obstacle, System.Array.Find(obstaclePrefabs, p => obstacle.name == p.name + "(Clone)"));
                 }
                 else
                 {
@@ -325,7 +324,7 @@ public class ObstacleSpawner : MonoBehaviour
             {
                 if (useObjectPooling)
                 {
-                    trigger.SetActive(false);
+                    ReturnScoreTriggerToPool(trigger);
                 }
                 else
                 {
@@ -608,13 +607,11 @@ public class ObstacleSpawner : MonoBehaviour
                     
                     // Find the prefab for this obstacle
                     GameObject prefab = null;
-                    // Instantiate names a clone after its prefab with a "(Clone)" suffix, so a
-                    // substring match maps it back to its pool key. The first prefab in array
-                    // order whose name is contained wins, so a prefab whose name lies inside
-                    // another's can claim that one's clones.
+                    // Instantiate names a clone after its prefab with a "(Clone)" suffix, so that
+                    // exact name maps it back to its pool key.
                     foreach (GameObject p in obstaclePrefabs)
                     {
-                        if (obstacle.name.Contains(p.name))
+                        if (obstacle.name == p.name + "(Clone)")
                         {
                             prefab = p;
                             break;
@@ -650,7 +647,7 @@ public class ObstacleSpawner : MonoBehaviour
                     GameObject prefab = null;
                     foreach (GameObject p in obstaclePrefabs)
                     {
-                        if (obstacle.name.Contains(p.name))
+                        if (obstacle.name == p.name + "(Clone)")
                         {
                             prefab = p;
                             break;

@@ -241,6 +241,8 @@ public class OnlineLeaderboardManager : MonoBehaviour
         // array, so it is wrapped as {"entries":...}. A body that is not an array throws here and
         // is handled by the caller's catch.
         LeaderboardResponse response = JsonUtility.FromJson<LeaderboardResponse>("{\"entries\":" + jsonResponse + "}");
+        if (response.entries == null)
+            throw new System.FormatException("Leaderboard response holds no entries");
         
         // CLEAR existing data and replace with server data ONLY
         leaderboardEntries.Clear();
