@@ -538,7 +538,6 @@ public class GameManager : MonoBehaviour
     {
         if (onlineLeaderboardManager != null)
         {
-            var leaderboard = onlineLeaderboardManager.GetLeaderboard();
             return onlineLeaderboardManager.DoesScoreQualify(score);
         }
         return score > bestScore;
