@@ -769,7 +769,7 @@ public class ObstacleSpawner : MonoBehaviour
     }
     
     /// <summary>
-    /// Deactivate score trigger when passed (called from ScoringTrigger)
+    /// Deactivate score trigger when passed (called from PlayerController)
     /// </summary>
     public void DeactivateScoreTrigger(GameObject triggerObject)
     {

@@ -4,7 +4,7 @@ using UnityEngine;
 [RequireComponent(typeof(Rigidbody2D))]
 [RequireComponent(typeof(Collider2D))]
 public class PlayerController : MonoBehaviour
- {
+{
     [Header("Movement Settings")]
     [Tooltip("Force applied upward when player taps/clicks")]
     [Range(1f, 20f)]
@@ -289,8 +289,7 @@ public class PlayerController : MonoBehaviour
             // Add score
             if (GameManager.Instance != null)
             {
-                // The argument is passed as -1 as it stands; what GameManager does with it is
-                // decided there.
+                // -1 tells AddScore to award GameManager's pointsPerObstacle.
                 GameManager.Instance.AddScore(-1);
             }
             
@@ -459,7 +458,7 @@ public class PlayerController : MonoBehaviour
         }
         
         // Notify game manager
-                if (GameManager.Instance != null)
+        if (GameManager.Instance != null)
         {
             GameManager.Instance.GameOver();
         }
